@@ -319,6 +319,7 @@ namespace OfficeDocs
             // Panning is allowed only after this clears the writing flag.
             IsWritingMode = false;
             this.PenButton.IsChecked = false;
+            this.EraserButton.IsChecked = false;
             this.PenSubTools.Opacity = 0.3;
             this.PenSubTools.IsEnabled = false;
             PictureInkCanvas.EditingMode = InkCanvasEditingMode.None;

@@ -44,8 +44,9 @@ namespace OfficeDocs
 
         /// <summary>
         /// Joins a change of the same operation (same count and editing mode). A stroke that the
-        /// operation added and then removed again, such as an eraser's piece, leaves both sets, so
-        /// that the step holds only the strokes there were before and after it.
+        /// operation added and then removed again, such as an eraser's piece, leaves the added set
+        /// and never enters the removed one, so the step holds only the strokes there were before
+        /// and after it.
         /// </summary>
         /// <param name="newItem"></param>
         /// <returns></returns>

@@ -111,16 +111,17 @@ namespace OfficeDocs
         /// <param name="e"></param>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            // The previous XPS file is removed before xpsFilePath is overwritten, since afterwards
-            // its path is no longer known.
-            deleteXPSFile();
-
             OpenFileDialog ofd = new OpenFileDialog();
 
             ofd.CheckFileExists = true;
             ofd.Filter = "PowerPoint Format (*.ppt,*.pptx)|*.ppt;*.pptx|Word Format (*.doc,*.docx)|*.doc;*.docx|Excel Format (*.xls,*.xlsx)|*.xls;*.xlsx";
             if (ofd.ShowDialog(this) == true)
             {
+                // The previous XPS file is removed once a new file is chosen, before xpsFilePath
+                // is overwritten, since afterwards its path is no longer known. A cancelled
+                // dialog keeps it, so the pages on screen can still be zoomed.
+                deleteXPSFile();
+
                 string SourceDocumentFilePath = ofd.FileName;
                 // The XPS file sits beside the source file. It is passed by ref, so later zoom and
                 // delete calls use whatever path the conversion leaves here.
@@ -559,6 +560,10 @@ namespace OfficeDocs
         {
             try
             {
+                // The date folder made at start is for the start's date; a save after midnight
+                // needs a new one.
+                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_FileName));
+
                 using (FileStream fs = new FileStream(_FileName, FileMode.Create, FileAccess.Write))
                 {
 
@@ -586,9 +591,9 @@ namespace OfficeDocs
                     }
                 }
             }
-            catch
-            { 
-
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "The ink was not saved: " + ex.Message);
             }
         }
         #endregion

@@ -211,16 +211,15 @@ namespace OfficeDocs
         {
             // Picking a colour turns off panning even though the editing mode is unchanged.
             IsWritingMode = true;
-            ToggleButton Sendor = sender as ToggleButton;
+            ToggleButton colorButton = sender as ToggleButton;
             // The colour is read from the button's own Background, which must be a
             // SolidColorBrush.
-            Color strokeColor = (((sender as ToggleButton).Background) as SolidColorBrush).Color;
-            int strokeSize = currentStrokeSize;
-            SetupDrawingPen(strokeSize, strokeColor);
+            Color strokeColor = (colorButton.Background as SolidColorBrush).Color;
+            SetupDrawingPen(currentStrokeSize, strokeColor);
 
             // This strips "Color" to leave the digit. The loop below relies on the buttons being
             // named Color1 to Color9.
-            string currentColorName = Sendor.Name.Substring(5);
+            string currentColorName = colorButton.Name.Substring(5);
 
             for (int i = 1; i <= 9; ++i)
             {

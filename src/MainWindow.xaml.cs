@@ -529,20 +529,12 @@ namespace OfficeDocs
         {
             if (!string.IsNullOrEmpty(xpsFilePath))
             {
-                string dirPath = string.Empty;
-
-                string fileNamePath = string.Empty;
-
-                string fileNameNoneTimePath = string.Empty;
-
-                fileNameNoneTimePath = DateTime.Now.ToLongTimeString();
-
-                fileNamePath = fileNameNoneTimePath;
+                string fileNamePath = DateTime.Now.ToLongTimeString();
 
                 // Colons are not allowed in Windows file names, so "14:05:09" becomes "14_05_09".
                 fileNamePath = fileNamePath.Replace(":", "_");
 
-                dirPath = DateTime.Now.ToLongDateString();
+                string dirPath = DateTime.Now.ToLongDateString();
 
                 PleaseWait pw = new PleaseWait();
                 pw.Owner = this;

@@ -566,8 +566,6 @@ namespace OfficeDocs
                     }
                     else
                     {
-                        int marginLeft = int.Parse(this.PictureInkCanvas.Margin.Left.ToString());
-
                         //root area,contains the pictures and ink
                         RenderTargetBitmap bmp = new RenderTargetBitmap((int)this.ScrollViewer.ActualWidth,
                                                   (int)this.itemsControl.ActualHeight, 0, 0, PixelFormats.Default);
@@ -575,9 +573,9 @@ namespace OfficeDocs
                         //render the ink strokes onto the bitmap
                         bmp.Render(this.PictureInkCanvas);
 
-                        BmpBitmapEncoder png = new BmpBitmapEncoder();
-                        png.Frames.Add(BitmapFrame.Create(bmp));
-                        png.Save(fs);
+                        BmpBitmapEncoder encoder = new BmpBitmapEncoder();
+                        encoder.Frames.Add(BitmapFrame.Create(bmp));
+                        encoder.Save(fs);
                         fs.Close();
                     }
                 }

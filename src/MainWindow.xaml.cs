@@ -333,10 +333,10 @@ namespace OfficeDocs
         private StackPanel CreateStackPanel(ContentPanel ccp)
         {
 
-            StackPanel canvesStackPanel = new StackPanel();
-            canvesStackPanel.Orientation = Orientation.Vertical;
-            canvesStackPanel.HorizontalAlignment = HorizontalAlignment.Center;
-            canvesStackPanel.VerticalAlignment = VerticalAlignment.Top;
+            StackPanel pageStackPanel = new StackPanel();
+            pageStackPanel.Orientation = Orientation.Vertical;
+            pageStackPanel.HorizontalAlignment = HorizontalAlignment.Center;
+            pageStackPanel.VerticalAlignment = VerticalAlignment.Top;
 
             StackPanel contentHolder = new StackPanel();
             contentHolder.Orientation = Orientation.Horizontal;
@@ -344,12 +344,12 @@ namespace OfficeDocs
             contentHolder.VerticalAlignment = VerticalAlignment.Top;
             contentHolder.Children.Add(ccp);
 
-            canvesStackPanel.Children.Add(contentHolder);
+            pageStackPanel.Children.Add(contentHolder);
             Rectangle gap = new Rectangle();
             // A 15 px gap separates consecutive pages.
             gap.Height = 15;
-            canvesStackPanel.Children.Add(gap);
-            return canvesStackPanel;
+            pageStackPanel.Children.Add(gap);
+            return pageStackPanel;
         }
 
 

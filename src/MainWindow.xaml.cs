@@ -130,7 +130,7 @@ namespace OfficeDocs
                 PleaseWait pw = new PleaseWait();
                 pw.Owner = this;
                 pw.Show();
-                //Act#1 Convert this Office file to XPS
+                // Convert this Office file to XPS
                 OfficeToXpsConversionResult result = OfficeToXps.ConvertToXps(SourceDocumentFilePath, ref xpsFilePath);
                 pw.Close();
 
@@ -138,7 +138,7 @@ namespace OfficeDocs
                 // xpsFilePath already points at the new file.
                 if (result.Result == ConversionResult.OK)
                 {
-                    //Act#2 Convert the XPS file to images and display
+                    // Convert the XPS file to images and display
                     ConvertAndDisplay(xpsFilePath, 800, 600);
                 }
             }
